@@ -842,7 +842,7 @@ namespace CompressZipTool
         {
             // Declared DPI-aware before any window is created, so Windows does not bitmap-scale
             // the fixed pixel layout.
-            SetProcessDPIAware();
+            try { SetProcessDPIAware(); } catch { }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm(args));
