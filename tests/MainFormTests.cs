@@ -260,11 +260,16 @@ public class MainFormTests : IDisposable
         {
             const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
             object owner = dialog.GetType().GetField("owner", hidden)?.GetValue(dialog);
-            string path = owner is SaveFileDialog ? Save : owner is OpenFileDialog ? Open : owner is FolderBrowserDialog ? Folder : null;
-            string button = owner == null ? "OK" : path == null ? "Cancel" : owner is FileDialog ? (owner is SaveFileDialog ? "Save" : "Open") : "OK";
+            string path = owner is SaveFileDialog ? Save : owner is OpenFileDialog ? Open : Folder;
+            string button = "OK";
             if (owner == null) Messages.Add((string)dialog.GetType().GetField("msgbox_text", hidden).GetValue(dialog));
-            else if (owner is FolderBrowserDialog folder && path != null) folder.SelectedPath = path;
-            else if (path != null) dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            else if (path == null) button = "Cancel";
+            else if (owner is FolderBrowserDialog folder) folder.SelectedPath = path;
+            else
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                button = owner is SaveFileDialog ? "Save" : "Open";
+            }
             dialog.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
         }
     }
