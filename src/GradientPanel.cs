@@ -16,6 +16,12 @@ namespace CompressZipTool
         public Color ColorTop { get; set; } = Color.FromArgb(29, 78, 163);
         public Color ColorBottom { get; set; } = Color.FromArgb(37, 99, 235);
 
+        public GradientPanel()
+        {
+            // A resize repaints the whole panel, so the gradient is redrawn at the new size.
+            ResizeRedraw = true;
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);

@@ -690,18 +690,21 @@ namespace CompressZipTool
                         // Lets the status label paint before the work below blocks the UI thread.
                         Application.DoEvents();
 
-                        // Create mode makes a new file, so an existing file at the chosen path
-                        // makes the open fail, and the catch reports it.
-                        using (ZipArchive archive = ZipFile.Open(sfd.FileName, ZipArchiveMode.Create))
+                        // The save dialog has already confirmed any overwrite, so an existing
+                        // file at the chosen path is replaced.
+                        using (ZipArchive archive = new ZipArchive(File.Create(sfd.FileName), ZipArchiveMode.Create))
                         {
+                            HashSet<string> entryNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                             foreach (string file in selectedFiles)
                             {
                                 if (File.Exists(file))
                                 {
-                                    // Entries are named by file name only, with no folders, so two
-                                    // queued files with the same name produce two entries with the
-                                    // same name.
-                                    archive.CreateEntryFromFile(file, Path.GetFileName(file));
+                                    // Entries are named by file name only, with no folders. A name
+                                    // already taken gets a number, as in "name (2).txt".
+                                    string entryName = Path.GetFileName(file);
+                                    for (int n = 2; !entryNames.Add(entryName); n++)
+                                        entryName = Path.GetFileNameWithoutExtension(file) + " (" + n + ")" + Path.GetExtension(file);
+                                    archive.CreateEntryFromFile(file, entryName);
                                 }
                             }
                         }

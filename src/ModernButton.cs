@@ -54,10 +54,11 @@ namespace CompressZipTool
             // BackColor is the resting color. Callers change it to mark the active side button.
             Color drawColor = isHovered ? HoverColor : BackColor;
             using (SolidBrush brush = new SolidBrush(drawColor))
+            using (SolidBrush textBrush = new SolidBrush(ForeColor))
             using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
                 g.FillRectangle(brush, ClientRectangle);
-                g.DrawString(Text, Font, new SolidBrush(ForeColor), new RectangleF(0, 0, Width, Height), sf);
+                g.DrawString(Text, Font, textBrush, new RectangleF(0, 0, Width, Height), sf);
             }
         }
     }

@@ -61,24 +61,29 @@ public class MainFormTests : IDisposable
     public void CreateZipQueuesRemovesAndCompresses() => Ui(() =>
     {
         string a = MakeFile("a.txt", 10), b = MakeFile("b.log", 20), c = MakeFile("c.md", 30);
-        string output = Path.Combine(dir, "out.zip");
-        MainForm form = Open("--compress", a, b, c);
+        Directory.CreateDirectory(Path.Combine(dir, "sub"));
+        string sameName = MakeFile(Path.Combine("sub", "b.log"), 20);
+        string output = MakeFile("out.zip", 5);
+        MainForm form = Open("--compress", a, b, c, sameName);
         ListView list = List(form);
         Assert.Equal(new[] { "a.txt", "10 B", "TXT", dir }, list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text.Trim()));
 
         list.Items[0].Selected = true;
         list.Items[2].Selected = true;
         Click(form, "Remove");
-        Assert.Equal(new[] { "b.log" }, list.Items.Cast<ListViewItem>().Select(i => i.Text.Trim()));
-        Assert.StartsWith("  1 files  |  Total: 20 B", Status(form).Text);
+        Assert.Equal(new[] { "b.log", "b.log" }, list.Items.Cast<ListViewItem>().Select(i => i.Text.Trim()));
+        Assert.StartsWith("  2 files  |  Total: 40 B", Status(form).Text);
 
+        // The chosen .zip already exists and the overwrite is confirmed; the two b.log files get
+        // distinct entry names, so the archive extracts whole.
         Dialogs dialogs = new Dialogs { Save = output };
         Click(form, "COMPRESS");
         using (ZipArchive archive = ZipFile.OpenRead(output))
         {
-            Assert.Equal("b.log", archive.Entries.Single().FullName);
+            Assert.Equal(new[] { "b.log", "b (2).log" }, archive.Entries.Select(e => e.FullName));
             using (StreamReader r = new StreamReader(archive.Entries[0].Open())) Assert.Equal(new string('z', 20), r.ReadToEnd());
         }
+        ZipFile.ExtractToDirectory(output, Path.Combine(dir, "unzipped"));
         Assert.Equal("  Done! ZIP saved at: " + output, Status(form).Text);
 
         Click(form, "Clear All");
@@ -244,14 +249,15 @@ public class MainFormTests : IDisposable
     {
         public string Open, Save, Folder;
         public readonly List<string> Messages = new List<string>();
+        private readonly HashSet<Form> answered = new HashSet<Form>();
 
         public Dialogs()
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    Answer(dialog);
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && answered.Add(f)).ToList())
+                    dialog.BeginInvoke((Action)(() => Answer(dialog)));
             };
             timer.Start();
         }
