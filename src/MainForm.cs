@@ -28,7 +28,7 @@ namespace CompressZipTool
         private Label lblPreviewCompressed;
         private Label lblPreviewRatio;
         private Label lblPreviewType;
-        private Label lblPreviewDate;
+        private Label lblPreviewArchive;
         private ModernButton btnTogglePreview;
         private ModernButton btnCompress;
         private ModernButton btnExtract;
@@ -413,7 +413,7 @@ namespace CompressZipTool
                 BackColor = Color.Transparent
             };
 
-            lblPreviewDate = new Label
+            lblPreviewArchive = new Label
             {
                 Text = "",
                 Location = new Point(15, 111),
@@ -424,7 +424,7 @@ namespace CompressZipTool
 
             previewPanel.Controls.AddRange(new Control[] {
                 lblPreviewTitle, lblPreviewName, lblPreviewSize, lblPreviewCompressed,
-                lblPreviewRatio, lblPreviewType, lblPreviewDate
+                lblPreviewRatio, lblPreviewType, lblPreviewArchive
             });
 
             // Added last, so it docks at the bottom before the list fills the space. It stays
@@ -456,7 +456,7 @@ namespace CompressZipTool
                     lblPreviewRatio.Text = "Compression: " + item.SubItems[3].Text;
                     // loadedZipPath is set by ViewZipContents, so it names the archive whose
                     // entries are listed.
-                    lblPreviewDate.Text = "Inside archive: " + Path.GetFileName(loadedZipPath);
+                    lblPreviewArchive.Text = "Inside archive: " + Path.GetFileName(loadedZipPath);
                 }
             };
 
