@@ -589,17 +589,9 @@ namespace CompressZipTool
                 };
                 if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    if (currentMode == "extract")
-                    {
-                        ViewZipContents(ofd.FileName);
-                        // ViewZipContents has already set this path. Extract mode then uses it as
-                        // the archive for "EXTRACT ALL".
-                        loadedZipPath = ofd.FileName;
-                    }
-                    else
-                    {
-                        ViewZipContents(ofd.FileName);
-                    }
+                    // ViewZipContents sets loadedZipPath, which extract mode then uses as the
+                    // archive for "EXTRACT ALL".
+                    ViewZipContents(ofd.FileName);
                 }
             }
         }
